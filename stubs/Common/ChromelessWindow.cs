@@ -1,0 +1,70 @@
+// Stand-in for the vendor's Common library: a window without the system frame.
+using System.Windows;
+using System.Windows.Input;
+
+namespace Common
+{
+    public class ChromelessWindow : Window
+    {
+        /// <summary>Drag the window with the left mouse button.</summary>
+        public bool Moveable { get; set; }
+
+        /// <summary>The window leaves the mouse to its content and is not dragged.</summary>
+        public bool DontCaptureMouseEvents { get; set; }
+
+        public ChromelessWindow()
+        {
+            MouseLeftButtonDown += (sender, e) =>
+            {
+                if (Moveable && !DontCaptureMouseEvents && e.ButtonState == MouseButtonState.Pressed)
+                    DragMove();
+            };
+        }
+
+        /// <summary>Sets the frameless look; called right after InitializeComponent.</summary>
+        public void Init()
+        {
+            WindowStyle = WindowStyle.None;
+            WindowStartupLocation = WindowStartupLocation.CenterScreen;
+        }
+
+        public bool Resizable
+        {
+            get { return ResizeMode != ResizeMode.NoResize; }
+            set { ResizeMode = value ? ResizeMode.CanResizeWithGrip : ResizeMode.NoResize; }
+        }
+
+        public bool Maximized
+        {
+            get { return WindowState == WindowState.Maximized; }
+            set { WindowState = value ? WindowState.Maximized : WindowState.Normal; }
+        }
+
+        public bool Minimized
+        {
+            get { return WindowState == WindowState.Minimized; }
+            set { WindowState = value ? WindowState.Minimized : WindowState.Normal; }
+        }
+
+        public void CenterOnParent(Window parent)
+        {
+            if (TakeOwner(parent))
+                WindowStartupLocation = WindowStartupLocation.CenterOwner;
+        }
+
+        /// <summary>Shows the window modally over owner; true when it closes with DialogResult true.</summary>
+        public bool ShowModal(Window owner)
+        {
+            TakeOwner(owner);
+            return ShowDialog() == true;
+        }
+
+        private bool TakeOwner(Window owner)
+        {
+            if (owner == null || owner == this || !owner.IsLoaded)
+                return false;
+            Owner = owner;
+            return true;
+        }
+    }
+}
