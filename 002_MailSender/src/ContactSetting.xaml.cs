@@ -46,7 +46,7 @@ namespace MailSender
                 if (isShow)
                 {
                     Common.ShowHelpManager.CleanHelpWindow();
-                    Common.ShowHelpManager.ShowWindows.Add(new Common.HelpWindow(address, Common.HelpPlacements.HelpPlacement.right, Lang._("mailsender.help.addressBook.email", "Contact email address.")));
+                    Common.ShowHelpManager.ShowWindows.Add(new Common.HelpWindow(address, Common.HelpPlacements.HelpPlacement.Right, Lang._("mailsender.help.addressBook.email", "Contact email address.")));
                     Common.ShowHelpManager.ShowHelp();
                 }
                 else

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Input;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;

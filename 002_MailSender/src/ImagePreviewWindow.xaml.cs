@@ -11,7 +11,6 @@ using FreeImageAPI;
 using MailSender.Classes;
 using MailSender.Interfaces;
 using System.Windows.Resources;
-using MailSender.Pages;
 using Peru;
 
 namespace MailSender

@@ -3,10 +3,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using System.Windows.Media;
 using System.Windows.Media.Animation;
 using MailSender.Classes;
 using MailSender.Interfaces;
-using MailSender.Pages;
 
 namespace MailSender
 {

@@ -9,6 +9,8 @@ using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using MailSender.Classes;
 using MailSender.Classes.EmailProvider;
+using MailSender.Classes.Security;
+using Common;
 using Peru;
 
 namespace MailSender

@@ -11,15 +11,12 @@ using System.Media;
 
 using System.Collections.ObjectModel;
 
-using MailSender.Controls;
 using MailSender.Classes.EmailProvider;
 
 using Common;
-using Common.Classes;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
 
-using MailSenderInterop;
 
 using Ash_Lang2.Interop;
 using System.Windows.Threading;

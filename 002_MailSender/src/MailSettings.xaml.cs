@@ -4,7 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Common;
 using MailSender.Classes;
-using DorbeLix.Interop;
+using Ash_Lang2.Interop;
 using System.Windows.Controls.Primitives;
 using MailSender.Interfaces;
 
@@ -293,7 +293,7 @@ namespace MailSender
             {
                 // Only recipients in edit mode with non-empty, invalid text count. The first one
                 // found is returned.
-                if (item.IsEditMode && item.EditWord.Length > 0 && !item.IsAddressValidationOk(item.EditWord))
+                if (item.IsEditMode && item.EditWord.Length > 0 && !item.IsAddressValidationOk(item.EditWord, false))
                 {
                     return item.EditWord;
                 }

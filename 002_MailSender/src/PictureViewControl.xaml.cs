@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
-using Common.Component;
 using MailSender.Classes;
-using Ash_Inet2.Interop;
 using System.Security.Authentication;
 using System.ComponentModel;
 using Common.Logging.Interfaces;
@@ -82,7 +80,7 @@ namespace MailSender
                 if (isShow)
                 {
                     Common.ShowHelpManager.CleanHelpWindow();
-                    Common.ShowHelpManager.ShowWindows.Add(new Common.HelpWindow(pictureViewListBox, Common.HelpPlacements.HelpPlacement.top, Lang._("mailsender.help.pictureViewControl", "Here all added Photos are displayed.\nYou can delete each photo separately.")));
+                    Common.ShowHelpManager.ShowWindows.Add(new Common.HelpWindow(pictureViewListBox, Common.HelpPlacements.HelpPlacement.Top, Lang._("mailsender.help.pictureViewControl", "Here all added Photos are displayed.\nYou can delete each photo separately.")));
                     Common.ShowHelpManager.ShowHelp();
                 }
                 else

@@ -1,5 +1,4 @@
 using Common.Logging.Classes;
-using Common.Logging.Enumerations;
 using Common.Logging.Interfaces;
 using MailSender.Classes;
 using System.Windows;

@@ -5,7 +5,6 @@ using Common;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
 using MailSender.Classes;
-using MailSender.Enumerations.Encryptions;
 
 namespace MailSender
 {

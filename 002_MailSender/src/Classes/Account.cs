@@ -1,5 +1,5 @@
 using MailSender.Classes.EmailProvider;
-using MailSender.Enumerations.Encryptions;
+using static MailSender.Enumerations.Encryptions;
 using MailSender.Interfaces;
 using System.Linq;
 

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Draw;
 using MailSender.Classes;
-using MailSender.Enumerations.Encryptions;
+using static MailSender.Enumerations.Encryptions;
 using MailSender.Interfaces;
 
 namespace MailSender.Classes

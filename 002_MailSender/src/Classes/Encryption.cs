@@ -5,7 +5,7 @@ using System;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 
-namespace MailSender.Classes
+namespace MailSender.Classes.Security
 {
     public class Encryption
     {

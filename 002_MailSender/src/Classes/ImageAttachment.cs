@@ -9,7 +9,6 @@ using Ash_Inet;
 using MailSender;
 using MailSender.Interfaces;
 using Peru;
-using Ash_Lang;
 using Microsoft.Win32;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;

@@ -90,17 +90,17 @@ namespace MailSender.Classes
             // Any encryption value other than SslTls or STARTTLS is tested without encryption.
             if (account.Server.IsSSL == Enumerations.Encryptions.Encryption.SslTls)
             {
-                loginTest.EncryptionType = MailSender.Interop.Types.EncryptionType.SslTls;
+                loginTest.EncryptionType = MailSender.Interop.Types.EncryptionType.SSLTSL;
                 log.Info("LoginTest - Encryption: SSLTSL");
             }
             else if (account.Server.IsSSL == Enumerations.Encryptions.Encryption.STARTTLS)
             {
-                loginTest.EncryptionType = MailSender.Interop.Types.EncryptionType.STARTTLS;
+                loginTest.EncryptionType = MailSender.Interop.Types.EncryptionType.StartTSL;
                 log.Info("LoginTest - Encryption: STARTTLS");
             }
             else
             {
-                loginTest.EncryptionType = MailSender.Interop.Types.EncryptionType.NoEncryption;
+                loginTest.EncryptionType = MailSender.Interop.Types.EncryptionType.None;
                 log.Info("LoginTest - Encryption: None");
             }
 

@@ -3,7 +3,7 @@ using System.Linq;
 using MailSender.Interop;
 using MailSender.Interop.Classes;
 using Common.Logging.Classes;
-using MailSender.Interop.Types;
+using static MailSender.Interop.Types;
 
 namespace MailSender.Classes
 {
@@ -101,11 +101,11 @@ namespace MailSender.Classes
             // Any encryption value other than SslTls or STARTTLS falls back to no encryption.
             if(AppInfo.Mail.CurrentAccount.Server.IsSSL == MailSender.Enumerations.Encryptions.Encryption.SslTls)
             {
-                sendMail.EncryptionType = EncryptionType.SslTls;
+                sendMail.EncryptionType = EncryptionType.SSLTSL;
             }
             else if(AppInfo.Mail.CurrentAccount.Server.IsSSL == MailSender.Enumerations.Encryptions.Encryption.STARTTLS)
             {
-                sendMail.EncryptionType = EncryptionType.STARTTLS;
+                sendMail.EncryptionType = EncryptionType.StartTSL;
             }
             else
             {

@@ -1,12 +1,9 @@
 using MailSender.Classes;
 using MailSender.Interfaces;
-using Common.Component;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Common;
-using Common.Validation;
-using MailSender.rule;
 
 namespace MailSender.Classes
 {

@@ -1,7 +1,6 @@
 using Common.Logging.Classes;
-using Common.Logging.Enumerations;
 using Common.Logging.Interfaces;
-using MailSender.Enumerations.Extensions;
+using static MailSender.Enumerations.Extensions;
 using Microsoft.Win32;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Win32;
-using DorbeLix;
 
 namespace MailSender.Classes
 {
@@ -101,9 +100,9 @@ namespace MailSender.Classes
         public static void SetLanguageID()
         {
             registryKey = Registry.CurrentUser.CreateSubKey(Codeman.WindowsRegistryKey);
-            // The value written is always ValneTra.CurrentLanguage.FullID, never a caller's
+            // The value written is always Ash_Lang2.AshLangManager.CurrentLanguage.FullID, never a caller's
             // argument.
-            registryKey.SetValue("langID", ValneTra.CurrentLanguage.FullID);
+            registryKey.SetValue("langID", Ash_Lang2.AshLangManager.CurrentLanguage.FullID);
         }
 
         public static string GetSelectedFolder()

@@ -2,10 +2,10 @@ using System;
 using Ash_Lang2.Interop;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
-using MailSender.Enumerations.Encryptions;
+using static MailSender.Enumerations.Encryptions;
 using MailSender.Interfaces;
 using MailSender.Interop.Classes;
-using MailSender.Interop.Types;
+using static MailSender.Interop.Types;
 
 namespace MailSender.Classes
 {
@@ -45,15 +45,15 @@ namespace MailSender.Classes
             sendMail.Hostname = account.Server.Hostname;
             sendMail.Port = account.Server.Port;
 
-            // SslTls maps to EncryptionType.SSL and STARTTLS maps to TLS. Any other value sends
+            // SslTls maps to EncryptionType.SSLTSL and STARTTLS maps to StartTSL. Any other value sends
             // without encryption.
             if (account.Server.IsSSL == Encryption.SslTls)
             {
-                sendMail.EncryptionType = EncryptionType.SSL;
+                sendMail.EncryptionType = EncryptionType.SSLTSL;
             }
             else if (account.Server.IsSSL == Encryption.STARTTLS)
             {
-                sendMail.EncryptionType = EncryptionType.TLS;
+                sendMail.EncryptionType = EncryptionType.StartTSL;
             }
             else
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MailSender.Classes;
 using MailSender.Enumerations;
-using MailSender.Enumerations.Encryptions;
+using static MailSender.Enumerations.Encryptions;
 using MailSender.Interfaces;
 
 namespace MailSender.Classes.EmailProvider

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using Common;
-using MailSender.Enumerations.Extensions;
-using MailSender.Enumerations.Encryptions;
 
 namespace MailSender.Classes.EmailProvider
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Collections.Specialized;
 
 using Common;
-using Common.Classes;
 using Ash_Lang2.Interop;
 
 namespace MailSender
