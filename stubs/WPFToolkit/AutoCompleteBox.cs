@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Windows.Controls.Primitives;
-using System.Windows.Data;
 using System.Windows.Markup;
 
 namespace System.Windows.Controls
@@ -73,7 +72,12 @@ namespace System.Windows.Controls
             textBox = (TextBox)GetTemplateChild("Text");
             popup = (Popup)GetTemplateChild("Popup");
             selector = (ListBox)GetTemplateChild("Selector");
-            textBox.SetBinding(TextBox.TextProperty, new Binding("Text") { Source = this, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            textBox.Text = Text;
+            textBox.TextChanged += (sender, e) =>
+            {
+                if (Text != textBox.Text)
+                    Text = textBox.Text;
+            };
             popup.PlacementTarget = textBox;
             selector.MouseLeftButtonUp += (sender, e) => Choose();
             selector.KeyUp += (sender, e) =>
@@ -89,6 +93,8 @@ namespace System.Windows.Controls
 
         private void TextUpdated()
         {
+            if (textBox != null && textBox.Text != Text)
+                textBox.Text = Text;
             RaiseEvent(new RoutedEventArgs(TextChangedEvent, this));
             if (choosing)
                 return;
