@@ -142,6 +142,7 @@ namespace MailSender
             {
                 AppInfo.Mail.EditContact.Apply();
                 AppInfo.Mail.SaveContacts();
+                Utils.ChangeDisplayName(AppInfo.Mail.EditContact);
             }
         }
 

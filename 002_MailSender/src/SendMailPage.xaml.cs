@@ -138,7 +138,7 @@ namespace MailSender
             if (AppInfo.Mail.CurrentAccount.Password.Length == 0)
             {
                 string extraMessage = Lang._("mailsender.dialog.passwordmissing.extraMessage", "Password for a connection test");
-                if (Utils.PasswordCheck(AppInfo.Mail.CurrentAccount))
+                if (Utils.PasswordCheck(AppInfo.Mail.CurrentAccount, extraMessage))
                 {
                     // allow picture list select
                     AppInfo.MainWindow.PictureListItemBW(true, 400);

@@ -137,8 +137,8 @@ namespace MailSender.Classes
                 FileListManager fileOpenHelper = new FileListManager(addFolder);
                 List<string> fileList = fileOpenHelper.Filelist();
 
-                // Add filelist - Should more than 1
-                if (fileList.Count > 1)
+                // Add filelist - Should hold at least one photo
+                if (fileList.Count > 0)
                 {
                     log.Info("Add pictures via 'Add Folder'");
                     App.setNewArgs(fileList.ToArray(), true);
