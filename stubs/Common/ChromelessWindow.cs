@@ -59,9 +59,10 @@ namespace Common
             return ShowDialog() == true;
         }
 
+        /// <summary>A minimized owner would hide the window it owns, so it is not taken.</summary>
         private bool TakeOwner(Window owner)
         {
-            if (owner == null || owner == this || !owner.IsLoaded)
+            if (owner == null || owner == this || !owner.IsLoaded || owner.WindowState == WindowState.Minimized)
                 return false;
             Owner = owner;
             return true;
