@@ -15,20 +15,27 @@ namespace Common.Classes
 
         public LanguageDialog(string objectName, string title, string text)
         {
-            Init();
-            Moveable = true;
-            Resizable = false;
-            Width = 260;
-            SizeToContent = SizeToContent.Height;
-            var ok = new Button { Content = "OK", IsDefault = true, Margin = new Thickness(10), HorizontalAlignment = HorizontalAlignment.Right, MinWidth = 70 };
-            ok.Click += (sender, e) => DialogResult = true;
-            var panel = new StackPanel();
-            panel.Children.Add(languages);
-            panel.Children.Add(ok);
-            Content = panel;
+            Frame(this, 260, languages);
             string folder = ((AshApplication)Application.Current).LanguagePath;
             languages.ItemsSource = new[] { "en-us" }.Concat(AshLangManager.Languages(folder)).Distinct().ToList();
             languages.SelectedItem = AshLangManager.CurrentLanguage == null ? "en-us" : AshLangManager.CurrentLanguage.FullID;
+        }
+
+        /// <summary>A movable dialog of the given width showing the content above an OK button.</summary>
+        internal static void Frame(ChromelessWindow dialog, double width, params UIElement[] content)
+        {
+            dialog.Init();
+            dialog.Moveable = true;
+            dialog.Resizable = false;
+            dialog.Width = width;
+            dialog.SizeToContent = SizeToContent.Height;
+            var ok = new Button { Content = "OK", IsDefault = true, Margin = new Thickness(10), HorizontalAlignment = HorizontalAlignment.Right, MinWidth = 70 };
+            ok.Click += (sender, e) => dialog.DialogResult = true;
+            var panel = new StackPanel();
+            foreach (UIElement element in content)
+                panel.Children.Add(element);
+            panel.Children.Add(ok);
+            dialog.Content = panel;
         }
 
         public Brush BackgroundBrush
@@ -51,20 +58,8 @@ namespace Common.Classes
 
         public AboutDialog(bool isBeta)
         {
-            Init();
-            Moveable = true;
-            Resizable = false;
-            Width = 320;
-            SizeToContent = SizeToContent.Height;
-            var ok = new Button { Content = "OK", IsDefault = true, Margin = new Thickness(10), HorizontalAlignment = HorizontalAlignment.Right, MinWidth = 70 };
-            ok.Click += (sender, e) => DialogResult = true;
-            var panel = new StackPanel();
-            panel.Children.Add(product);
-            if (isBeta)
-                panel.Children.Add(new TextBlock { Text = "Beta", Foreground = Brushes.Red, Margin = new Thickness(10, 0, 10, 10) });
-            panel.Children.Add(copyright);
-            panel.Children.Add(ok);
-            Content = panel;
+            var beta = new TextBlock { Text = "Beta", Foreground = Brushes.Red, Margin = new Thickness(10, 0, 10, 10), Visibility = isBeta ? Visibility.Visible : Visibility.Collapsed };
+            LanguageDialog.Frame(this, 320, product, beta, copyright);
         }
 
         public Brush BackgroundBrush
