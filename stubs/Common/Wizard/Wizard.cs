@@ -49,16 +49,8 @@ namespace Common.Wizard
         public IWizardPage CurrentPage
         {
             get { return currentPage; }
-            set
-            {
-                currentPage = value;
-                Content = value;
-            }
+            set { Enter(value, true); }
         }
-
-        public bool IsNavigationControlHidden { get; private set; }
-
-        public bool IsTitleHidden { get; private set; }
 
         public void NextPage()
         {
@@ -78,26 +70,29 @@ namespace Common.Wizard
                 return;
             page.OnLeave(next);
             IWizardPage target = next ? page.Next : page.Prev;
-            if (target == null)
-                return;
-            CurrentPage = target;
-            target.OnEnter(next);
-            target.OnEntered(next);
+            if (target != null)
+                Enter(target, next);
+        }
+
+        /// <summary>Shows the page, then enters it: a page set directly is entered as if reached by Next.</summary>
+        private void Enter(IWizardPage page, bool next)
+        {
+            currentPage = page;
+            Content = page;
+            page.OnEnter(next);
+            page.OnEntered(next);
         }
 
         public void HideNavigationControl(bool hide)
         {
-            IsNavigationControlHidden = hide;
         }
 
         public void HideTitle(bool hide)
         {
-            IsTitleHidden = hide;
         }
 
         public void ShowNavigationControl(bool show)
         {
-            IsNavigationControlHidden = !show;
         }
     }
 }
