@@ -1,4 +1,5 @@
 // Stand-in for the vendor's Common library: a window without the system frame.
+using System;
 using System.Windows;
 using System.Windows.Input;
 
@@ -12,12 +13,30 @@ namespace Common
         /// <summary>The window leaves the mouse to its content and is not dragged.</summary>
         public bool DontCaptureMouseEvents { get; set; }
 
+        /// <summary>Where an unhandled left press fell; the drag starts only once the pointer moves from it.</summary>
+        private Point? dragStart;
+
         public ChromelessWindow()
         {
             MouseLeftButtonDown += (sender, e) =>
             {
                 if (Moveable && !DontCaptureMouseEvents && e.ButtonState == MouseButtonState.Pressed)
+                    dragStart = e.GetPosition(this);
+            };
+            // DragMove swallows the button release, so a plain click is left to deliver its MouseUp.
+            MouseMove += (sender, e) =>
+            {
+                if (dragStart == null)
+                    return;
+                Vector moved = e.GetPosition(this) - dragStart.Value;
+                if (e.LeftButton != MouseButtonState.Pressed)
+                    dragStart = null;
+                else if (Math.Abs(moved.X) > SystemParameters.MinimumHorizontalDragDistance
+                    || Math.Abs(moved.Y) > SystemParameters.MinimumVerticalDragDistance)
+                {
+                    dragStart = null;
                     DragMove();
+                }
             };
         }
 
@@ -59,13 +78,15 @@ namespace Common
             return ShowDialog() == true;
         }
 
-        /// <summary>A minimized owner would hide the window it owns, so it is not taken.</summary>
+        /// <summary>A minimized owner would hide the window it owns, so it is not taken. WPF refuses a new
+        /// Owner once a dialog shows, so a showing window keeps the owner it has.</summary>
         private bool TakeOwner(Window owner)
         {
             if (owner == null || owner == this || !owner.IsLoaded || owner.WindowState == WindowState.Minimized)
                 return false;
-            Owner = owner;
-            return true;
+            if (Owner != owner && !IsVisible)
+                Owner = owner;
+            return Owner == owner;
         }
     }
 }
