@@ -6,9 +6,19 @@ using System.Windows.Controls;
 
 namespace Common
 {
-    /// <summary>A button whose Click is a plain EventHandler with the button as sender; the skin gives its look.</summary>
+    /// <summary>A button whose Click is a plain EventHandler with the button as sender; without content it
+    /// shows its name.</summary>
     public class ImageButton : Button
     {
+        public ImageButton()
+        {
+            Loaded += (sender, e) =>
+            {
+                if (Content == null)
+                    Content = Name;
+            };
+        }
+
         public new event EventHandler Click;
 
         protected override void OnClick()
@@ -19,17 +29,9 @@ namespace Common
         }
     }
 
-    /// <summary>An ImageButton with a text label; without content it shows its name.</summary>
+    /// <summary>An ImageButton with a text label.</summary>
     public class ImageButtonEx : ImageButton
     {
-        public ImageButtonEx()
-        {
-            Loaded += (sender, e) =>
-            {
-                if (Content == null)
-                    Content = Name;
-            };
-        }
     }
 
     /// <summary>A busy indicator.</summary>
