@@ -76,7 +76,8 @@ namespace MailSender
         /// </summary>
         private void startDialog()
         {
-            // start
+            // start; a send aborted before (such as a cancelled password prompt) does not stop this one
+            AppInfo.Mail.SendAbort = false;
             this.mailNumber = 0;
             this.singleContent = Lang._("mailsender.progress.singleProgress", "%MAILNUMBER%. mail is dispatched");
             this.completeContent = Lang._("mailsender.progress.completeProgress", "%MAILNUMBER% of %MAILCOMPLETE% mails");
