@@ -302,8 +302,8 @@ namespace MailSender
                                 update.UpdateMessageSizeLabel();
                             }
                             // Counts all attachments, including earlier ones. A list already
-                            // holding 498 stops after two more.
-                            if (AppInfo.Mail.Attachments.Count == 500)
+                            // holding 498 stops after two more, and a full one after the first.
+                            if (AppInfo.Mail.Attachments.Count >= 500)
                             {
                                 worker.CancelAsync();
                             }
