@@ -15,7 +15,7 @@ namespace MailSender.Classes.ValidationRules
 
             // The top-level domain must be 2 to 9 letters, and both local part and domain must
             // start with a letter or digit.
-            string pattern = @"^([0-9a-zA-Z][-.\w]*)+@([0-9a-zA-Z][-.\w]*\.)+([a-zA-Z]{2,9})$";
+            string pattern = @"^[0-9a-zA-Z][-.\w]*@([0-9a-zA-Z][-.\w]*\.)+([a-zA-Z]{2,9})$";
             if (!Regex.IsMatch(input, pattern))
             {
                 result = new ValidationResult(false, Lang._("mailsender.error.email", "Email is wrong."));
