@@ -11,7 +11,6 @@ namespace FreeImageAPI
 {
     public enum FREE_IMAGE_FILTER
     {
-        FILTER_BOX = 0,
         FILTER_BICUBIC = 1,
     }
 
@@ -67,9 +66,13 @@ namespace FreeImageAPI
             bitmap = newBitmap;
         }
 
-        public void Rescale(Size newSize, FREE_IMAGE_FILTER filter)
+        /// <summary>False, with the image left as it is, when a side of the new size is under 1.</summary>
+        public bool Rescale(Size newSize, FREE_IMAGE_FILTER filter)
         {
-            Take(bitmap, newSize.Width, newSize.Height, filter == FREE_IMAGE_FILTER.FILTER_BICUBIC ? InterpolationMode.HighQualityBicubic : InterpolationMode.Default);
+            if (newSize.Width < 1 || newSize.Height < 1)
+                return false;
+            Take(bitmap, newSize.Width, newSize.Height, InterpolationMode.HighQualityBicubic);
+            return true;
         }
 
         /// <summary>The pixels are always 32 bpp.</summary>
