@@ -180,12 +180,7 @@ static int result_of(CURLcode code, int failure)
     }
 }
 
-/* ---- start-up entry points: they keep what they are given ---- */
-
-static void *proxy_log_manager;
-static char *crash_file, *crash_application, *crash_version;
-static char *gui_application, *gui_product, *gui_version, *gui_registry_key, *gui_language;
-static int gui_is_beta;
+/* ---- start-up entry points ---- */
 
 EXPORT int CALL MAILSENDER_InitStartup(void)
 {
@@ -206,25 +201,25 @@ EXPORT int MAILSENDER_OnWindowShown(void *window_handle)
 
 EXPORT void MAILSENDER_AddProxyLogManager(void *log_manager)
 {
-    proxy_log_manager = log_manager;
+    (void)log_manager;
 }
 
 EXPORT void CALL MAILSENDER_Init_Crashhandler(const wchar16 *crash_file_path, const wchar16 *application, const wchar16 *version)
 {
-    set(&crash_file, crash_file_path);
-    set(&crash_application, application);
-    set(&crash_version, version);
+    (void)crash_file_path;
+    (void)application;
+    (void)version;
 }
 
 EXPORT int32_t MAILSENDER_InitGui(const wchar16 *application, const wchar16 *product, const wchar16 *version,
                                   int32_t is_beta, const wchar16 *registry_key, const wchar16 *language)
 {
-    set(&gui_application, application);
-    set(&gui_product, product);
-    set(&gui_version, version);
-    gui_is_beta = is_beta;
-    set(&gui_registry_key, registry_key);
-    set(&gui_language, language);
+    (void)application;
+    (void)product;
+    (void)version;
+    (void)is_beta;
+    (void)registry_key;
+    (void)language;
     return 0;
 }
 
@@ -398,6 +393,11 @@ EXPORT int CALL MAILSENDER_CSendMailParameters_sendMail(send_mail *m)
     if (!build_message(m, &message)) {
         free(message.data);
         return SEND_FAILED;
+    }
+    /* A report of 0 sent bytes tells the caller that a new mail starts. */
+    if (m->progress && !m->progress((int64_t)message.len, 0)) {
+        free(message.data);
+        return ABORTED_BY_CALLBACK;
     }
     char *from = malloc(strlen(m->from) + 3);
     sprintf(from, "<%s>", m->from);
