@@ -14,8 +14,6 @@ namespace Ash_Inet
     {
         private const string VendorSite = "https://www.vendor.example/";
 
-        public static string ProductLanguage { get; private set; }
-
         /// <summary>Opens the vendor's page for the target in the default browser.</summary>
         public static void OpenWebTargetInBrowser2(string target, string parameters)
         {
@@ -24,7 +22,6 @@ namespace Ash_Inet
 
         public static void SetProductLang(string fullLanguageId)
         {
-            ProductLanguage = fullLanguageId;
         }
     }
 

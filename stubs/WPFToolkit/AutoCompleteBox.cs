@@ -12,12 +12,6 @@ namespace System.Windows.Controls
 
     public class PopulatingEventArgs : RoutedEventArgs
     {
-        public PopulatingEventArgs(string parameter)
-        {
-            Parameter = parameter;
-        }
-
-        public string Parameter { get; private set; }
     }
 
     public class AutoCompleteBox : Control
@@ -98,7 +92,7 @@ namespace System.Windows.Controls
             RaiseEvent(new RoutedEventArgs(TextChangedEvent, this));
             if (choosing)
                 return;
-            OnPopulating(new PopulatingEventArgs(Text));
+            OnPopulating(new PopulatingEventArgs());
             if (popup == null)
                 return;
             string text = Text ?? "";

@@ -15,10 +15,10 @@ namespace Common.Logging.Classes
         public static LogfileManager Instance { get; } = new LogfileManager();
 
         /// <summary>The folder of the log files; crash logs go to its Crashes folder.</summary>
-        public string LogFolder { get; }
+        internal string LogFolder { get; }
 
         /// <summary>The log file of this run.</summary>
-        public string LogFile { get; }
+        internal string LogFile { get; }
 
         private LogfileManager()
         {
