@@ -5,7 +5,7 @@ using System.Windows.Documents;
 namespace MailSender
 {
     /// <summary>
-    /// The editor for the text of the mail, with a panel of formatting buttons.
+    /// The editor for the text of the mail, with a panel above it.
     /// </summary>
     public partial class TextEditor : UserControl
     {
