@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
+using Microsoft.Office.Interop.Outlook;
 using Common;
 using Ash_Lang2.Interop;
 using MailSender.Classes;

@@ -14,6 +14,7 @@ using System.Collections.ObjectModel;
 using MailSender.Classes.EmailProvider;
 
 using Common;
+using Common.Classes;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
 

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Collections.Specialized;
 
 using Common;
+using Common.Classes;
 using Ash_Lang2.Interop;
 
 namespace MailSender

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using MailSender.Classes.Security;
 using MailSender.Classes.ValidationRules;
 using MailSender.Interfaces;
 using Peru;
