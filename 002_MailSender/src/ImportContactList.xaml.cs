@@ -31,6 +31,11 @@ namespace MailSender
             Moveable = false;
             Resizable = false;
 
+            // Kept above the address book, which is Topmost over a maximized main window; the
+            // close paths clear this.
+            if (AppInfo.MainWindow.WindowState == WindowState.Maximized)
+                Topmost = true;
+
             CenterOnParent(AppInfo.MainWindow);
             
             // Every entry in imports must be a Contact; any other IContact type throws an
@@ -53,6 +58,7 @@ namespace MailSender
 
         void close_Click(object sender, EventArgs e)
         {
+            Topmost = false;
             DialogResult = false;
         }
       
@@ -60,6 +66,7 @@ namespace MailSender
         {
             // Raised with no subscriber check, so the caller must subscribe to ImportContacts
             // before OK can be clicked.
+            Topmost = false;
             if (ImportContacts(contacts))
             {
                 DialogResult = true;
