@@ -128,7 +128,8 @@ namespace MailSender
             if (!isWizardVisible)
             {
                 // When the wizard hides and no photos are attached, the big add button is shown
-                // again before the list grows back.
+                // again before the list grows back. The list's whole area takes drops again.
+                pictureViewListBox.Background = System.Windows.Media.Brushes.Transparent;
                 if (AppInfo.Mail.Attachments.Count == 0)
                 {
                     BeginStoryboard(Resources["firstAddVisible"] as Storyboard);
@@ -139,6 +140,9 @@ namespace MailSender
             }
             else
             {
+                // Without a background only the tiles take hits, so the wizard page beside them
+                // stays clickable.
+                pictureViewListBox.Background = null;
                 Panel panel2 = Common.Util.GetItemsControlPanel(pictureViewListBox);
                 panel2.BeginStoryboard(Resources["ListSmall"] as Storyboard);
             }
