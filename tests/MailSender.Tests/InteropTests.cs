@@ -94,6 +94,15 @@ namespace MailSender.Tests
                 aborted.SetProgressCallback(abort);
                 Assert.False(aborted.SendMail());
                 Assert.Single(peer.Mails);
+
+                // A callback that only the parameters hold still answers after a collection.
+                SendMailParameters kept = NewMail(peer);
+                var reports = new List<long>();
+                kept.SetProgressCallback((total, current) => { reports.Add(current); return true; });
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Assert.True(kept.SendMail());
+                Assert.NotEmpty(reports);
             }
         }
 

@@ -18,6 +18,11 @@ namespace MailSender.Interop.Classes
 
         private static readonly ILog log = Common.Logging.Classes.LogfileManager.Instance.GetCurrentClassLogger();
 
+        /// <summary>
+        /// Held so that the callback handed to native code lives as long as these parameters.
+        /// </summary>
+        private ProgressCallback progressCallback;
+
         #region dll
 
         /// <summary>
@@ -139,6 +144,7 @@ namespace MailSender.Interop.Classes
         public bool SendMail()
         {
             ErrorCode nErrorCode = (ErrorCode)MAILSENDER_CSendMailParameters_sendMail(Instance);
+            GC.KeepAlive(progressCallback);
             if (nErrorCode != ErrorCode.OK)
             {
                 log.Info("SendMail is failed: " + nErrorCode);
@@ -199,9 +205,11 @@ namespace MailSender.Interop.Classes
         }
 
         /// <summary>
-        /// Keep a reference to the passed delegate for as long as native code can call it.
+        /// The delegate is kept with these parameters, so native code can call it until SendMail
+        /// returns.
         /// </summary>
         public void SetProgressCallback(ProgressCallback callback) {
+            progressCallback = callback;
             MAILSENDER_CSendMailParameters_setProgressCallback(Instance, callback);
         }
     }
