@@ -180,8 +180,13 @@ namespace MailSender.Tests
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(command))
                 Assert.Equal("\"" + typeof(RegistrationManager).Assembly.Location + "\" \"%1\"", key.GetValue(""));
 
-            RegistrationManager.unRegisterFileExtensions();
+            // A new caption replaces the entry under the old one.
+            RegistrationManager.registerFileExtensions("mail it");
             Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Classes\MailSenderTest.Photo\shell\send by mail"));
+            Assert.NotNull(Registry.CurrentUser.OpenSubKey(@"Software\Classes\MailSenderTest.Photo\shell\mail it\command"));
+
+            RegistrationManager.unRegisterFileExtensions();
+            Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Classes\MailSenderTest.Photo\shell\mail it"));
         }
     }
 }

@@ -28,10 +28,11 @@ namespace MailSender.Classes {
 		/// </summary>
 		public static void registerFileExtensions(string caption) {
 			sFileEnding = Enum.GetNames(typeof(Extension));
+
+			// Removes the entries under the caption stored so far, before the new one is stored.
+			unRegisterFileExtensions();
 			sCaption = caption;
 			RegistryManager.SetRegistrationCaption(caption);
-
-			unRegisterFileExtensions();
 
 			if (sFileEnding != null) {
 				for (int i = 0; i < sFileEnding.Length; i++) {
@@ -46,6 +47,7 @@ namespace MailSender.Classes {
 							registryKey =
 							registryKey = Registry.CurrentUser.CreateSubKey(sClasses + @"\" + supportedExtensions[r] + @"\shell\" + sCaption + "\\command");
 							registryKey.SetValue("", commandPath);
+							registryKey.Close();
 						}
 					}
 				}
@@ -62,7 +64,8 @@ namespace MailSender.Classes {
 		static string[] getSupportedFileExtensionsLoad(string sFileEnding) {
 			registryKey = Registry.ClassesRoot.OpenSubKey(sFileEnding + @"\OpenWithProgids");
 			if (registryKey != null) {
-				return registryKey.GetValueNames();
+				using (registryKey)
+					return registryKey.GetValueNames();
 			}
 			return null;
 		}
@@ -89,6 +92,7 @@ namespace MailSender.Classes {
 									if (registeredApplications.Contains(sCaption)) {
 										registryKey.DeleteSubKeyTree(sCaption);
 									}
+									registryKey.Close();
 								}
                             } catch (Exception ex) {
                                 log.Error("unRegisterFileExtensions");
