@@ -266,6 +266,7 @@ namespace MailSender
                 // InvalidCastException, which is not caught here.
                 int count = (int)registryKey.GetValue("Count", 0);
                 currentIndex = (int)registryKey.GetValue("Current", 0);
+                registryKey.Close();
                 if (count > 0)
                 {
                     int loop = 0;
@@ -306,16 +307,17 @@ namespace MailSender
                             if (type.Equals("STARTTLS")) { socketType = Encryptions.Encryption.STARTTLS; }
                             long attachmentSize = (long)registryKey.GetValue("AttachmentSize", (long)0);
                             this.Accounts.Add(new Account(address, firstName, lastName, password, username, passwordSaved, hostname, port, socketType, attachmentSize, true));
+                            registryKey.Close();
                         }
                     }
                 }
-                // A stored Current at or past Count falls back to the first account. With no
-                // accounts, CurrentAccount keeps its previous value.
-                if (count > 0 && currentIndex < count)
+                // A stored Current at or past the loaded accounts falls back to the first one. With
+                // no accounts loaded, CurrentAccount keeps its previous value.
+                if (this.Accounts.Count > 0 && currentIndex < this.Accounts.Count)
                 {
                     this.CurrentAccount = this.Accounts[currentIndex];
                 }
-                else if (count > 0)
+                else if (this.Accounts.Count > 0)
                 {
                     this.CurrentAccount = this.Accounts[0];
                 }
@@ -357,6 +359,7 @@ namespace MailSender
                             {
                                 registryKey.DeleteValue("Password");
                             }
+                            myKey.Close();
                         }
                     }
                     registryKey.SetValue("FirstName", account.FirstName);
@@ -379,6 +382,7 @@ namespace MailSender
                         registryKey.SetValue("SocketType", "plain");
                     }
                     registryKey.SetValue("AttachmentSize", account.Server.AttachmentCapacity, RegistryValueKind.QWord);
+                    registryKey.Close();
                 }
                 registryKey = Registry.CurrentUser.CreateSubKey(this.registryPathAccounts);
                 registryKey.SetValue("Count", count, RegistryValueKind.DWord);
@@ -393,6 +397,7 @@ namespace MailSender
                 {
                     registryKey.SetValue("Current", 0, RegistryValueKind.DWord);
                 }
+                registryKey.Close();
                 log.Info("save Accounts");
             }
             catch (Exception exp)
@@ -423,9 +428,11 @@ namespace MailSender
                     registryKey.SetValue("Address", address);
                     registryKey.SetValue("FirstName", firstName);
                     registryKey.SetValue("LastName", lastName);
+                    registryKey.Close();
                 }
                 registryKey = Registry.CurrentUser.CreateSubKey(this.registryPathAddressBook);
                 registryKey.SetValue("Count", count, RegistryValueKind.DWord);
+                registryKey.Close();
 
                 log.Info("save Contacts");
             }
@@ -444,6 +451,7 @@ namespace MailSender
             if (registryKey != null)
             {
                 int count = (int)registryKey.GetValue("Count", 0);
+                registryKey.Close();
                 if (count > 0)
                 {
                     int loop = 0;
@@ -458,6 +466,7 @@ namespace MailSender
                             string firstName = (string)registryKey.GetValue("FirstName", "");
                             string lastName = (string)registryKey.GetValue("LastName", "");
                             this.Contacts.Add(new Contact(address, firstName, lastName));
+                            registryKey.Close();
                         }
                     }
                 }
