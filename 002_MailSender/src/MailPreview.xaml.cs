@@ -92,11 +92,20 @@ namespace MailSender
             int mailCount = 0;
             if (AppInfo.Mail.Attachments.Count > 0)
             {
-                // Integer division plus one, so any remainder starts one more mail, and an exact
-                // multiple still counts one extra: with 10 MB allowed, 25 MB gives 3 mails and 20
-                // MB also gives 3. A zero AllowedAttachmentSize would throw DivideByZeroException
-                // here.
-                mailCount = (int)(imageSize / AppInfo.Mail.AllowedAttachmentSize) + 1;
+                // Counted as MailSendHelper fills the mails: in list order, a photo that would take
+                // the current mail past the allowed size starts the next one. With 10 MB allowed,
+                // photos of 6, 6 and 6 MB give 3 mails, and 5, 5, 5 and 5 MB give 2.
+                long mailSize = 0;
+                mailCount = 1;
+                foreach (IAttachment attachment in AppInfo.Mail.Attachments)
+                {
+                    if (mailSize > 0 && mailSize + attachment.FileSizeOfTemp > AppInfo.Mail.AllowedAttachmentSize)
+                    {
+                        mailCount++;
+                        mailSize = 0;
+                    }
+                    mailSize += attachment.FileSizeOfTemp;
+                }
             }
 
             // only if neue mailCount different to oldMailCount
@@ -315,11 +324,9 @@ namespace MailSender
             {
                 accountSize = ServerFactory.AttachmentSizeOfProvider(new Uri("mailto:" + AppInfo.Mail.CurrentAccount.Address));
 
-                // The account size can only lower the minimum. A 0 result, whether from no
-                // recipients or a provider reporting 0, becomes DefaultSize. If the account
-                // address throws, that fallback is skipped and 0 may be returned.
-                if (minSize > accountSize) minSize = accountSize;
-                if (minSize == 0) minSize = AppInfo.Mail.DefaultSize;
+                // The account size lowers the minimum, and is the minimum when no recipient gave a
+                // size.
+                if (isFirst || minSize > accountSize) minSize = accountSize;
 
             }
             catch (UriFormatException ex)
@@ -331,6 +338,10 @@ namespace MailSender
             {
                 log.Exception(ex);
             }
+
+            // A 0 result, whether from a provider reporting 0 or an account address that throws,
+            // becomes DefaultSize.
+            if (minSize == 0) minSize = AppInfo.Mail.DefaultSize;
                       
             return minSize;
         }
@@ -411,7 +422,7 @@ namespace MailSender
                 mailPreviewDefault();
 
                 // Must be set before ImagesModify and ChangedNumberOfMails, which both use it;
-                // ChangedNumberOfMails divides by it.
+                // ChangedNumberOfMails fills the mails up to it.
                 AppInfo.Mail.AllowedAttachmentSize = leastCommonDenominator();
                 bool attachmentExist = (AppInfo.Mail.Attachments.Count > 0) ? true : false;
                 if (attachmentExist)
@@ -447,8 +458,9 @@ namespace MailSender
 
         private string sizeContent(string sizeUnitString)
         {
-            // Expects "number unit" with a space. Substring(0, pos - 1) also cuts the character
-            // just before that space, so "1.5 MB" gives "1."; a string with no space would throw.
+            // Expects GenerateSizeUnitString's two spaces before the unit. Substring(0, pos - 1)
+            // also cuts the first of them, so "1.5  MB" gives "1.5"; a string with no space would
+            // throw.
             int pos = sizeUnitString.LastIndexOf(" ");
             string ret = sizeUnitString.Substring(0, pos - 1);
             
@@ -458,7 +470,7 @@ namespace MailSender
         private string sizeUnit(string sizeUnitString)
         {
             int pos = sizeUnitString.LastIndexOf(" ");
-            // Keeps the leading space, so "1.5 MB" gives " MB".
+            // Keeps the leading space, so "1.5  MB" gives " MB".
             string ret = sizeUnitString.Substring(pos);
 
             return ret;
