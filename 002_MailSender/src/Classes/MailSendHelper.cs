@@ -140,8 +140,8 @@ namespace MailSender.Classes
                 sendMail.Subject = AppInfo.Mail.Subject;
             }
 
-            // Adds attachments in order until the next one would reach the allowed size. The check
-            // uses strict less-than, so a total equal to the limit is refused.
+            // Adds attachments in order until the next one would take the total past the allowed
+            // size; a total equal to the limit still fits.
             bool limit = true;
             long total = 0;
             while(limit)
@@ -149,9 +149,9 @@ namespace MailSender.Classes
                 if(attachmentCount < AppInfo.Mail.Attachments.Count)
                 {
                     long size = AppInfo.Mail.Attachments[attachmentCount].FileSizeOfTemp;
-                    // A single attachment at or above the limit is never added, and every later
+                    // A single attachment above the limit is never added, and every later
                     // attachment stays unsent too.
-                    if((total + size) < AppInfo.Mail.AllowedAttachmentSize)
+                    if((total + size) <= AppInfo.Mail.AllowedAttachmentSize)
                     {
                         total += size;
                         sendMail.AddAttachment(AppInfo.Mail.Attachments[attachmentCount].TempFileUri.ToString(), AppInfo.Mail.Attachments[attachmentCount].NewFileName);
