@@ -31,7 +31,7 @@ namespace MailSender
 
         public int ProcentValue
         {
-            get { return System.Convert.ToInt32(procentValue.Content); }
+            get { return System.Convert.ToInt32(((string)procentValue.Content).TrimEnd('%')); }
             // The setter can be called from a worker thread: Dispatcher.Invoke runs the update on
             // the UI thread and waits until the label shows the new text, for example 42 shows as
             // "42%".
