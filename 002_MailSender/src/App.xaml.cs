@@ -186,9 +186,9 @@ namespace MailSender
                 RemotingConfiguration.RegisterWellKnownClientType(remoteType);
 
                 // Because of the registered client type, this new returns a proxy and setNewArgs
-                // runs in the first instance.
+                // runs in the first instance, where the files are added as a running process.
                 ArgumentReceiver receiver = new ArgumentReceiver();
-                receiver.setNewArgs(e.Args, false);
+                receiver.setNewArgs(e.Args, true);
                 this.canClean = false;
                 return false;
             }
@@ -270,8 +270,9 @@ namespace MailSender
                 for(int i = 0; i < arg.Length; i++)
                 {
                     // Checked before each file. Because the UI callbacks run synchronously, a
-                    // CancelAsync from the previous file is already visible here.
-                    if (worker.CancellationPending || isAddProcessingAbort || worker.CancellationPending)
+                    // CancelAsync from the previous file is already visible here, and a full list
+                    // takes no file.
+                    if (worker.CancellationPending || isAddProcessingAbort || worker.CancellationPending || AppInfo.Mail.Attachments.Count >= 500)
                     {
                         e.Cancel = true;
                         break;
@@ -302,7 +303,7 @@ namespace MailSender
                                 update.UpdateMessageSizeLabel();
                             }
                             // Counts all attachments, including earlier ones. A list already
-                            // holding 498 stops after two more, and a full one after the first.
+                            // holding 498 stops after two more.
                             if (AppInfo.Mail.Attachments.Count >= 500)
                             {
                                 worker.CancelAsync();

@@ -13,7 +13,9 @@ namespace MailSender.Classes
         public void setNewArgs(String[] sArgs, Boolean inProcess)
         {
             log.Info("ArgumentReceiver: Recieve arguments");
-            App.setNewArgs(sArgs, inProcess);
+            // Remoting calls arrive on a pool thread; the add runs on the UI thread, so its worker
+            // reports completion there.
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => App.setNewArgs(sArgs, inProcess)));
         }
 
     }
