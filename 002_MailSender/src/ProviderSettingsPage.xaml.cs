@@ -46,7 +46,7 @@ namespace MailSender
         private void ProviderSettingsPage_Loaded(object sender, RoutedEventArgs e)
         {
             // Existing accounts keep their server, so the drop-down arrow of the server box is
-            // hidden; OnLeave shows it again when going back.
+            // hidden; for a new account, and by OnLeave when going back, it is shown again.
             if (AppInfo.Mail.EditAccount is MailSender.Classes.ModifiedAccount)
             {
                 // The template part only exists once the control is loaded, which is why this
@@ -54,9 +54,14 @@ namespace MailSender
                 comboBoxToggle = serverBox.Template.FindName("comboBoxToggle", serverBox) as ToggleButton;
                 comboBoxToggle.Visibility = Visibility.Hidden;
             }
+            else if (comboBoxToggle != null)
+            {
+                comboBoxToggle.Visibility = Visibility.Visible;
+            }
 
-            // The handler is added on every Loaded event, so loading the page more than once adds
-            // the same handler again.
+            // Loaded comes each time the page is shown, so the handler is taken off before it is
+            // added and stays subscribed once.
+            AppInfo.SettingNavigation.HelpWindowShow -= new SettingNavigationControl.HelpWindowShowHandler(SettingNavigation_HelpWindowShow);
             AppInfo.SettingNavigation.HelpWindowShow += new SettingNavigationControl.HelpWindowShowHandler(SettingNavigation_HelpWindowShow);
         }
 
