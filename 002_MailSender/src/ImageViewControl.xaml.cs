@@ -22,8 +22,8 @@ namespace MailSender
         private int angle = 0;
         private ImageAttachment image;
         /// <summary>
-        /// Tracks whether the name label is centred. This handler never updates it, so it stays
-        /// true; the left-aligned branch can run on each resize and the centred branch never runs.
+        /// Tracks whether the name label is centred, so each resize changes the layout only when
+        /// the label crosses 180.
         /// </summary>
         private bool centerPosition = true;
         private Thickness bigItemMode = new Thickness(18);
@@ -50,9 +50,9 @@ namespace MailSender
             this.previewImageView.MouseLeave += new MouseEventHandler(this.previewImageView_MouseLeave);
             this.previewImageView.MouseUp += new MouseButtonEventHandler(this.previewImageView_MouseUp);
             this.Loaded += new RoutedEventHandler(this.ImageViewControl_Loaded);
-            // Subscribes to a long-lived window event and never unsubscribes, so the main window
-            // keeps every tile ever created alive and still notifies it.
-            AppInfo.MainWindow.IsWizardVisible += new MainWindow.WizardVisibilityHandler(this.MainWindow_IsVisibility);
+            // The tile hears the long-lived window event only while it is loaded, so a removed
+            // tile is let go.
+            this.Unloaded += (sender, e) => AppInfo.MainWindow.IsWizardVisible -= new MainWindow.WizardVisibilityHandler(this.MainWindow_IsVisibility);
             this.displayNameLabel.SizeChanged += new SizeChangedEventHandler(this.displayNameLabel_SizeChanged);
         }
 
@@ -92,11 +92,13 @@ namespace MailSender
                 {
                     this.displayNameLabel.Margin = new Thickness(0, 0, 0, 15);
                     this.displayNameLabel.HorizontalAlignment = HorizontalAlignment.Center;
+                    this.centerPosition = true;
                 }
                 if (width > 180 && this.centerPosition)
                 {
                     this.displayNameLabel.Margin = new Thickness(12, 0, 12, 15);
                     this.displayNameLabel.HorizontalAlignment = HorizontalAlignment.Left;
+                    this.centerPosition = false;
                 }
             }
         }
@@ -152,6 +154,7 @@ namespace MailSender
             // Throws if DataContext is not an ImageAttachment. Every later handler relies on
             // this.image being set here.
             image = (ImageAttachment)content.DataContext;
+            AppInfo.MainWindow.IsWizardVisible += new MainWindow.WizardVisibilityHandler(this.MainWindow_IsVisibility);
             this.angle = image.RotationItemAngle;
             Storyboard loadBigItemModeStoryboard;
             if (!AppInfo.IsWizardShown)
