@@ -179,21 +179,21 @@ namespace MailSender
             }
             // Converts the image to PNG in memory and loads it with OnLoad, so the source file is
             // released and the frozen bitmap does not depend on the stream once EndInit returns.
-            FreeImageBitmap temp = new FreeImageBitmap(path);
-            System.Drawing.Bitmap bm = temp.ToBitmap();
-            BitmapImage bmimg = new BitmapImage();
-            MemoryStream memStream = new MemoryStream();
-            bm.Save(memStream, ImageFormat.Png);
-            bmimg.BeginInit();
-            memStream.Seek(0, SeekOrigin.Begin);
-            bmimg.CacheOption = BitmapCacheOption.OnLoad;
-            bmimg.StreamSource = memStream;
-            bmimg.EndInit();
-            bmimg.StreamSource.Dispose();
-            bmimg.Freeze();
-            this.previewImage.Source = bmimg;
-            temp.Dispose();
-            memStream.Dispose();
+            using (FreeImageBitmap temp = new FreeImageBitmap(path))
+            using (System.Drawing.Bitmap bm = temp.ToBitmap())
+            using (MemoryStream memStream = new MemoryStream())
+            {
+                BitmapImage bmimg = new BitmapImage();
+                bm.Save(memStream, ImageFormat.Png);
+                bmimg.BeginInit();
+                memStream.Seek(0, SeekOrigin.Begin);
+                bmimg.CacheOption = BitmapCacheOption.OnLoad;
+                bmimg.StreamSource = memStream;
+                bmimg.EndInit();
+                bmimg.StreamSource.Dispose();
+                bmimg.Freeze();
+                this.previewImage.Source = bmimg;
+            }
             this.previewImageStretch();
             this.navigationVisibility();
         }
