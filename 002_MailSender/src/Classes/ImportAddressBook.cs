@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.ConstrainedExecution;
 using System.Text;
 using System.Windows.Controls;
@@ -96,8 +97,9 @@ namespace MailSender.Classes
             List<IContact> contact_list = new List<IContact>();
             if (fn.Length > 0)
             {
-                // Open the file to read from.
-                foreach (string line in File.ReadLines(fn[0]))
+                // Open the file to read from. A blank line is added at the end, so a last record
+                // with no blank line after it is still taken.
+                foreach (string line in File.ReadLines(fn[0]).Concat(new[] { "" }))
                 {
                     if (line.StartsWith("givenName"))
                     {
@@ -133,15 +135,16 @@ namespace MailSender.Classes
 
         private static string getContent(string line)
         {
-            // Splits on the first space only as far as needed: the value is x[1], so anything
-            // after a second space is dropped. A "::" after the attribute name marks a Base64
-            // value, which is decoded as UTF-8.
-            string[] x = line.Split(' ');
+            // Splits on the first space only: the value is all after it, spaces included, and a
+            // line with no space has an empty value. A "::" after the attribute name marks a
+            // Base64 value, which is decoded as UTF-8.
+            string[] x = line.Split(new char[] { ' ' }, 2);
+            string value = x.Length > 1 ? x[1] : "";
             if (x[0].Contains("::"))
             {
-                return Encoding.UTF8.GetString(Convert.FromBase64String(x[1]));
+                return Encoding.UTF8.GetString(Convert.FromBase64String(value));
             }
-            return x[1];
+            return value;
         }
 
         private static string[] openExplorerFile()
