@@ -162,11 +162,12 @@ namespace MailSender.Classes
 
         public bool LoadPreview()
         {
+            FreeImageBitmap img = null;
             try
             {
                 
                 string path = Pathes.UriToNativePath(this.sourceUri);
-                FreeImageBitmap img = new FreeImageBitmap(path);
+                img = new FreeImageBitmap(path);
                 // The image is scaled down before both previews are made, so neither preview holds
                 // the full resolution.
                 Size size = this.modifyImage.CalculateNewSize(img, 200, 0.0, System.Windows.Controls.Orientation.Horizontal);
@@ -176,6 +177,7 @@ namespace MailSender.Classes
                 this.bitmapImageColor = new System.Windows.Media.Imaging.BitmapImage();
                 MemoryStream stream = new MemoryStream();
                 imgTest.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                imgTest.Dispose();
 
                 this.bitmapImageColor.BeginInit();
                 // Save leaves the stream at its end, so it is rewound for the decoder to read from
@@ -201,6 +203,7 @@ namespace MailSender.Classes
 
                 log.Info("Exception_isn't ImageAttachment_" + this.newFileName);
                 log.Exception(exp);
+                if (img != null) img.Dispose();
                 Console.WriteLine("\n" + exp.Message.ToString());
                 return false;
             }
@@ -235,7 +238,7 @@ namespace MailSender.Classes
 
                             // The weights sum to 254, so white gives 255*254 >> 8 = 253. The mask
                             // keeps one byte, and alpha is carried over unchanged.
-                            int luminance = (76 * b + 149 * g + 29 * r); //This will give a different luminance depending on the rgb color and it's brightness
+                            int luminance = (76 * r + 149 * g + 29 * b); //This will give a different luminance depending on the rgb color and it's brightness
                             luminance >>= 8;
                             luminance &= 0x000000FF;
                             color = ((a << 24) | (luminance << 16) | (luminance << 8) | luminance); //Combining them back
@@ -257,6 +260,7 @@ namespace MailSender.Classes
                 
 
                 imgTest2.Save(stream2, System.Drawing.Imaging.ImageFormat.Png);
+                imgTest2.Dispose();
 
 
                 this.bitmapImageGrey.BeginInit();
