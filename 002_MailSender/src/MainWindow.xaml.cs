@@ -376,6 +376,8 @@ namespace MailSender {
                 }
             }
 
+            // A pass still running is stopped, so only the newest one swaps the previews.
+            this.AbortListItemsGreyShadesWorker();
             this.listItemsGreyShadesWorker = new AshBackgroundWorker();
             listItemsGreyShadesWorker.DoWork += new DoWorkEventHandler(listItemsGreyShadesWorker_DoWork);
             listItemsGreyShadesWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(listItemsGreyShadesWorker_RunWorkerCompleted);
@@ -384,9 +386,9 @@ namespace MailSender {
         }
 
         void listItemsGreyShadesWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            if (!e.Cancelled) {
+            if (!e.Cancelled && listItemsGreyShadesWorker == sender) {
                 // On cancellation the field is cleared inside DoWork, so here it is cleared only
-                // for a run that completed normally.
+                // for a run that completed normally, and only while it still holds that run.
                 listItemsGreyShadesWorker = null;
             }
         }
@@ -413,7 +415,10 @@ namespace MailSender {
                 }));
 
                 if (worker.CancellationPending) {
-                    listItemsGreyShadesWorker = null;
+                    // A newer pass may already be in the field; it is left there.
+                    if (listItemsGreyShadesWorker == worker) {
+                        listItemsGreyShadesWorker = null;
+                    }
 
                     e.Cancel = true;
                     return;
