@@ -64,10 +64,10 @@ namespace MailSender
             string value = this.editAddress.Text;
 
             // Only the part before the first separator is kept. When both ',' and ';' occur, the
-            // ';' cut from the original text wins, even if the comma comes first.
+            // ';' cut is made on what the ',' cut left.
             if (value.Contains(","))
             {
-                this.editAddress.Text = value.Substring(0, value.IndexOf(','));
+                this.editAddress.Text = value = value.Substring(0, value.IndexOf(','));
             }
             if (value.Contains(";"))
             {
