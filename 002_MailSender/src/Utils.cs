@@ -24,9 +24,8 @@ namespace MailSender
                 string temp_file = AppInfo.Mail.Attachments[i].NameWithoutExtension;
                 if (temp_file.EndsWith(")"))
                 {
-                    // Cutting three characters assumes a single-digit suffix such as "(2)". From
-                    // "(10)" on, the base name no longer matches.
-                    string cutFilename = temp_file.Substring(0, temp_file.Length - 3);
+                    // The name is cut at the last "(", so "(2)" and "(10)" are both suffixes.
+                    string cutFilename = temp_file.Substring(0, Math.Max(temp_file.LastIndexOf('('), 0));
 
                     if (cutFilename.Equals(filename))
                     {
@@ -61,9 +60,12 @@ namespace MailSender
 
         private static int getPhotoCount(string imageName)
         {
-            // Reads just one character, the digit just before the closing ")".
-            string number = imageName.Substring(imageName.Length - 2, 1);
-            int a = Convert.ToInt32(number);
+            // Reads the digits between the last "(" and the closing ")"; anything else there
+            // counts as 0, so a name such as "a(best)" is no numbered copy.
+            int open = imageName.LastIndexOf('(') + 1;
+            string number = imageName.Substring(open, imageName.Length - 1 - open);
+            int a;
+            int.TryParse(number, out a);
             return a;
         }
 
