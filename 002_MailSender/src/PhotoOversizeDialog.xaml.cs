@@ -45,10 +45,10 @@ namespace MailSender
             titleContent();
             
             oversizePicListBox.ItemsSource = AppInfo.Mail.LargeAttachments;
-            // This handler is never detached, so each dialog instance stays subscribed to
-            // LargeAttachments after it closes; the IsActive check keeps closed dialogs from
-            // setting DialogResult.
+            // Detached again when the dialog closes, so a closed dialog is let go; the IsActive
+            // check keeps an inactive dialog from setting DialogResult.
             AppInfo.Mail.LargeAttachments.CollectionChanged += new NotifyCollectionChangedEventHandler(LargeAttachments_CollectionChanged);
+            this.Closed += (sender, e) => AppInfo.Mail.LargeAttachments.CollectionChanged -= new NotifyCollectionChangedEventHandler(LargeAttachments_CollectionChanged);
 
             this.help.Opacity = opacityValue;
         }
