@@ -117,7 +117,7 @@ namespace MailSender
 
         /// <summary>
         /// Adds only contacts marked for import that are not already present, and saves once at the
-        /// end when anything was added. Always returns true, even after an exception.
+        /// end when anything was added. Returns false after an exception.
         /// </summary>
         private bool importList_ImportContacts(List<ImportContact> contacts)
         {
@@ -149,6 +149,7 @@ namespace MailSender
             {
                 log.Info("importOutlook_Error");
                 log.Exception(ex);
+                return false;
             }
 
             return true;
