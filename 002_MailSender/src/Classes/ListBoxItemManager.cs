@@ -190,9 +190,12 @@ namespace MailSender.Classes
             
             // The dialog result is not checked. A cancelled dialog returns an empty FileNames
             // array, which the caller treats as nothing to add.
-            ofd.ShowDialog();
-            
-            return ofd.FileNames;
+            using (ofd)
+            {
+                ofd.ShowDialog();
+
+                return ofd.FileNames;
+            }
         }
 
         /// <summary>
@@ -207,20 +210,23 @@ namespace MailSender.Classes
             fbd.ShowNewFolderButton = false;
             fbd.Description = Lang._("mailsender.listBoxManager.explorerFolder", "Select the directory that you want to send");
 
-            DialogResult result = fbd.ShowDialog();
-
-            // Any result other than Cancel counts as a choice. An empty path is still rejected,
-            // and only an accepted folder is remembered in the registry.
-            bool res = (result != System.Windows.Forms.DialogResult.Cancel);
-
-            if (res && fbd.SelectedPath != "")
+            using (fbd)
             {
-                RegistryManager.SetSelectedFolder(fbd.SelectedPath);
-                return fbd.SelectedPath;
-            }
-            else
-            {
-                return null;
+                DialogResult result = fbd.ShowDialog();
+
+                // Any result other than Cancel counts as a choice. An empty path is still rejected,
+                // and only an accepted folder is remembered in the registry.
+                bool res = (result != System.Windows.Forms.DialogResult.Cancel);
+
+                if (res && fbd.SelectedPath != "")
+                {
+                    RegistryManager.SetSelectedFolder(fbd.SelectedPath);
+                    return fbd.SelectedPath;
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
