@@ -99,12 +99,13 @@ namespace MailSender
                 mailCount = 1;
                 foreach (IAttachment attachment in AppInfo.Mail.Attachments)
                 {
-                    if (mailSize > 0 && mailSize + attachment.FileSizeOfTemp > AppInfo.Mail.AllowedAttachmentSize)
+                    long size = attachment.FileSizeOfTemp;
+                    if (mailSize > 0 && mailSize + size > AppInfo.Mail.AllowedAttachmentSize)
                     {
                         mailCount++;
                         mailSize = 0;
                     }
-                    mailSize += attachment.FileSizeOfTemp;
+                    mailSize += size;
                 }
             }
 
